@@ -263,7 +263,7 @@ namespace ColorSwap
             {
                 float d = (float)(Plugin.instance.spriteDarkness.Value) / 10.0f;
                 float brightness = ((1-d) * colors[i].r + d/2 * colors[i].g + d/2 * colors[i].b);
-                if (Plugin.instance.spriteMultiply.Value)
+                if (Plugin.instance.spriteMultiply.Value || Plugin.instance.spriteColoring.Value == "Multiply")
                 {
                     colors[i] = new Color(color.r*brightness, color.g*brightness, color.b*brightness, colors[i].a);
                 }
@@ -286,6 +286,7 @@ namespace ColorSwap
             setColor(ref ballAppear, color);
             setColor(ref getDrawIn, color);
             setColor(ref hitEffect, color);
+            setColor(ref aura, color);
         }
 
     }
