@@ -12,13 +12,12 @@ namespace BepInEx
     [AttributeUsage(AttributeTargets.Class)]
     public class BepInPlugin : Attribute
     {
-        public string GUID, Name, Version;
+        public string GUID, Name;
 
         public BepInPlugin(string GUID, string Name, string Version)
         {
             this.GUID = GUID;
             this.Name = Name;
-            this.Version = Version;
         }
     }
 
@@ -27,20 +26,12 @@ namespace BepInEx
     {
         public enum DependencyFlags { HardDependency = 1, SoftDependency = 2 }
 
-        public string DependencyGUID;
-        public DependencyFlags Flags;
-
-        public BepInDependency(string DependencyGUID, DependencyFlags Flags)
-        {
-            this.DependencyGUID = DependencyGUID;
-            this.Flags = Flags;
-        }
+        public BepInDependency(string DependencyGUID, DependencyFlags Flags) { }
     }
 
     public class PluginInfo
     {
         public BepInPlugin Metadata;
-        public BaseUnityPlugin Instance;
     }
 
     public abstract class BaseUnityPlugin : MonoBehaviour
@@ -51,7 +42,7 @@ namespace BepInEx
 
         protected BaseUnityPlugin()
         {
-            Info = new PluginInfo { Metadata = GetType().GetCustomAttribute<BepInPlugin>(), Instance = this };
+            Info = new PluginInfo { Metadata = GetType().GetCustomAttribute<BepInPlugin>() };
             Logger = new ManualLogSource(Info.Metadata.Name);
         }
     }
@@ -205,8 +196,6 @@ namespace BepInEx.Configuration
 
     public sealed class SettingChangedEventArgs : EventArgs
     {
-        public ConfigEntryBase ChangedSetting { get; }
-
-        public SettingChangedEventArgs(ConfigEntryBase changedSetting) { ChangedSetting = changedSetting; }
+        public SettingChangedEventArgs(ConfigEntryBase changedSetting) { }
     }
 }

@@ -12,7 +12,7 @@ public enum BGHNEHPFHGC { RED, BLUE, YELLOW, GREEN, NONE }
 // Pixel size or offset of a sprite frame
 public struct JKMAAHELEMF { }
 
-public enum Layer { DEFAULT }
+public enum Layer { }
 
 public static class JPLELOFJOOH
 {

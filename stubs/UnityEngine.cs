@@ -17,10 +17,7 @@ namespace UnityEngine
         }
     }
 
-    public struct Color32
-    {
-        public byte r, g, b, a;
-    }
+    public struct Color32 { }
 
     public struct Rect
     {
