@@ -112,10 +112,10 @@ namespace ColorSwap
             if (spriteName.StartsWith("aura_"))
             {
                 string num = spriteName[spriteName.Length - 1].ToString();
-                if (num == "0") return instance.p1Sprites.aura;
-                if (num == "1") return instance.p2Sprites.aura;
-                if (num == "2") return instance.p3Sprites.aura;
-                if (num == "3") return instance.p4Sprites.aura;
+                if (num == "0" && instance.p1Enabled.Value) return instance.p1Sprites.aura;
+                if (num == "1" && instance.p2Enabled.Value) return instance.p2Sprites.aura;
+                if (num == "2" && instance.p3Enabled.Value) return instance.p3Sprites.aura;
+                if (num == "3" && instance.p4Enabled.Value) return instance.p4Sprites.aura;
                 return null;
             }
 

@@ -137,10 +137,11 @@ namespace ColorSwap.Tests
         }
 
         [Fact]
-        public void AuraIsRecolouredInItsPlayersColour()
+        public void AuraIsRecolouredInItsPlayersColourOnlyWhenEnabled()
         {
             GreenPlayer2();
             Assert.Equal("44,255,44", Rgb(Sprite("aura_1")));
+            Assert.Equal("255,63,25", Rgb(Sprite("aura_0")));
         }
 
         [Fact]
