@@ -114,7 +114,7 @@ namespace ColorSwap
 
     [HarmonyPatch(typeof(VisualEntity), "SetVisualSprite")]
     [HarmonyPatch(new Type[] { typeof(string), typeof(string), typeof(bool), typeof(bool), typeof(JKMAAHELEMF), typeof(JKMAAHELEMF), typeof(float), typeof(bool), typeof(float), typeof(Layer), typeof(Color32)})]
-    public class Sprite2Patch
+    public class SpritePatch
     {
         public static bool Prefix (VisualEntity __instance, ref Texture2D __result, string visualName, string spriteName, bool withShadow, bool withOutline, JKMAAHELEMF frameSizePixels, JKMAAHELEMF offsetPixels, float ZPosOffset, bool shadowMovesY, float shadowZOffset, Layer pLayer, Color32 tint)
         {
