@@ -261,7 +261,7 @@ namespace ColorSwap
             Color[] colors = tex.GetPixels();
             for (int i = 0; i < colors.Length; i++)
             {
-                float d = (float)(Plugin.instance.spriteDarkness.Value) / 10.0f;
+                float d = Plugin.instance.spriteDarkness.Value / 10.0f;
                 float brightness = ((1-d) * colors[i].r + d/2 * colors[i].g + d/2 * colors[i].b);
                 if (Plugin.instance.spriteMultiply.Value || Plugin.instance.spriteColoring.Value == "Multiply")
                 {
